@@ -1,0 +1,15 @@
+using Avalonia.Controls;
+
+namespace ValmeDex.ProcesadorJson.Desktop.Views.Home;
+
+/// <summary>
+/// Vista principal (Dashboard).
+/// </summary>
+public partial class HomeView : UserControl
+{
+    public HomeView()
+    {
+        // Loads the markup, whose buttons bind commands from the DataContext.
+        InitializeComponent();
+    }
+}
