@@ -136,7 +136,7 @@ public class DteOrganizadorFacade : IDteOrganizadorFacade
 
     private static string ResolveEntityFolder(DteMinimo dte, OrganizadorOptions options, Dictionary<string, string> idToFolder)
     {
-        PartyInfo party = options.ModoOrganizacion == ModoOrganizacion.Todos
+        PartyInfo party = options.ModoOrganizacion == ModoOrganizacion.PorEmisor
             ? new PartyInfo(dte.EmisorNrc, dte.EmisorNit, null, dte.EmisorNombre)
             : new PartyInfo(dte.ReceptorNrc, dte.ReceptorNit, dte.ReceptorNumDocumento, dte.ReceptorNombre);
 
