@@ -79,11 +79,11 @@ internal static class ExcelParseHelper
     /// <summary>Parsea "2-Con IVA" → 2; "" → 0; error si no hay número inicial.</summary>
     internal static int LeadingInt(IXLCell cell, int rowNum, string colName, List<string> errors)
     {
-        // Blank returns 0 without error; otherwise the text before the first space must be an
-        // integer, e.g. "2-Con IVA" fails to parse this way but "2 Con IVA" gives 2.
+        // Blank returns 0 without error; otherwise the text before the first space or hyphen must
+        // be an integer, so "2-Con IVA" and "2 Con IVA" both give 2.
         var raw = cell.GetString().Trim();
         if (string.IsNullOrEmpty(raw)) return 0;
-        var part = raw.Split(' ', 2)[0];
+        var part = raw.Split([' ', '-'], 2)[0];
         if (int.TryParse(part, out var n)) return n;
         errors.Add($"Fila {rowNum}: '{colName}' no tiene un código numérico reconocible (valor: '{raw}').");
         return 0;

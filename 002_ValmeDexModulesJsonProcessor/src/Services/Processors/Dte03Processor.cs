@@ -223,7 +223,7 @@ public class Dte03Processor : IDteProcessor
     /// <summary>
     /// Limpia el nombre para CSV: reemplaza ";" ' " y saltos de línea por vacío + trim.
     /// </summary>
-    private static string SanitizarNombre(string nombre)
+    internal static string SanitizarNombre(string nombre)
     {
         // Removes the column separator and quote characters so the name cannot split or break the
         // semicolon row.
@@ -239,7 +239,7 @@ public class Dte03Processor : IDteProcessor
     /// <summary>
     /// Formatea decimal a "F2" con InvariantCulture → punto como separador.
     /// </summary>
-    private static string FormatDecimal(decimal value)
+    internal static string FormatDecimal(decimal value)
     {
         // InvariantCulture keeps a dot as the decimal separator regardless of server culture; a
         // comma would collide with nothing here but would break numeric parsing downstream.
@@ -250,7 +250,7 @@ public class Dte03Processor : IDteProcessor
     /// <summary>
     /// Convierte "2026-02-27" → "27/02/2026" usando CultureInfo.InvariantCulture.
     /// </summary>
-    private static string ParseFecha(string fecEmi)
+    internal static string ParseFecha(string fecEmi)
     {
         if (DateTime.TryParseExact(fecEmi, "yyyy-MM-dd", CultureInfo.InvariantCulture,
             DateTimeStyles.None, out var fecha))
