@@ -7,7 +7,7 @@ namespace ValmeDex.ProcesadorJson.App.Models;
 public static class ProveedorCatalogos
 {
 	/// <summary>
-	/// Every list has a code 0 entry, so LabelOf returns "— ninguno —" for 0, not a blank.
+	/// Every list has a code 0 entry for the combos; LabelOf still gives a blank for 0.
 	/// </summary>
 	public static readonly IReadOnlyList<CatalogItem> TiposOperacion =
 	[
@@ -54,11 +54,13 @@ public static class ProveedorCatalogos
 	/// <summary>Descripcion for a code; empty when 0/unset so the cell stays blank.</summary>
 	public static string LabelOf(IReadOnlyList<CatalogItem> catalog, int code)
 	{
+		// Code 0 is "— ninguno —" in every list, so it is answered before the lookup.
+		if (code == 0) return "";
 		// The first item with a matching code wins.
 		foreach (var item in catalog)
 			if (item.Code == code) return item.Label;
 		// This is reached only for codes that are not in the list. For example, TipoCostoGasto 13
-		// shows "13". Code 0 gives "" only for a list that lacks a 0 entry.
-		return code == 0 ? "" : code.ToString();
+		// shows "13".
+		return code.ToString();
 	}
 }

@@ -41,6 +41,9 @@ public class OrganizadorWizardViewModel : ViewModelBase
             CurrentStep = _step2;
         };
 
+        // Step one's "Volver" leaves the organiser through the owner's OnVolver.
+        step1.OnVolver = () => OnVolver?.Invoke();
+
         step2.OnNuevaOrganizacion = () =>
         {
             // Clearing the ZIP also disables OrganizarCommand until another file is chosen. Modo

@@ -62,7 +62,7 @@ public class Step4ResultadoViewModel : ViewModelBase
         }
     }
 
-    private static readonly string[] MesesNombres =
+    internal static readonly string[] MesesNombres =
     [
         "Enero", "Febrero", "Marzo", "Abril", "Mayo", "Junio",
         "Julio", "Agosto", "Septiembre", "Octubre", "Noviembre", "Diciembre"
