@@ -1,5 +1,12 @@
 using Avalonia.Controls;
+using Avalonia.Interactivity;
+using Avalonia.Input;
+using Avalonia.Platform.Storage;
 using ValmeDex.ProcesadorJson.App.ViewModels.Steps;
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
 
 namespace ValmeDex.ProcesadorJson.Desktop.Views.Steps;
 
@@ -9,40 +16,111 @@ public partial class Step2JsonSourceView : UserControl
     {
         InitializeComponent();
 
-        // Wire file browse dialog
-        FolderPathBox.AttachedToVisualTree += (_, _) =>
+        BrowseZipButton.Click += async (_, _) => await BrowseZipAsync();
+        BrowseFolderButton.Click += async (_, _) => await BrowseFolderAsync();
+
+        DropZoneZip.AddHandler(DragDrop.DropEvent, OnDropZip);
+        DropZoneZip.AddHandler(DragDrop.DragOverEvent, OnDragOver);
+        DropZoneFolder.AddHandler(DragDrop.DropEvent, OnDropFolder);
+        DropZoneFolder.AddHandler(DragDrop.DragOverEvent, OnDragOver);
+    }
+
+    private void OnDragOver(object? sender, DragEventArgs e)
+    {
+        // Files are offered as a copy only when the drag carries files; anything else shows as not
+        // droppable.
+        e.DragEffects = e.Data.Contains(DataFormats.Files) ? DragDropEffects.Copy : DragDropEffects.None;
+        e.Handled = true;
+    }
+
+    private void OnDropZip(object? sender, DragEventArgs e)
+    {
+        // Only the first dropped item is used. TryGetLocalPath gives null for items with no local
+        // path, and those drops are ignored.
+        var path = e.Data.GetFiles()?.FirstOrDefault()?.TryGetLocalPath();
+        // The extension check ignores case, so ".ZIP" is accepted; any other file is dropped
+        // silently.
+        if (path != null && path.EndsWith(".zip", StringComparison.OrdinalIgnoreCase))
         {
-            // VisualRoot is only a Window once the box is attached to the tree. If DataContext is
-            // not yet this view model, BrowseFolderAsync is left unset. Each re-attach assigns a
-            // fresh delegate bound to the current window.
-            if (VisualRoot is Window window && DataContext is Step2JsonSourceViewModel vm)
+            ExecuteZip(path);
+        }
+    }
+
+    private void OnDropFolder(object? sender, DragEventArgs e)
+    {
+        var path = e.Data.GetFiles()?.FirstOrDefault()?.TryGetLocalPath();
+        // Dropped files are ignored here; only an existing directory is accepted.
+        if (path != null && Directory.Exists(path))
+        {
+            ExecuteFolder(path);
+        }
+    }
+
+    private async Task BrowseZipAsync()
+    {
+        var topLevel = TopLevel.GetTopLevel(this);
+        // A control not yet attached to a window has no top level, so no dialog opens.
+        if (topLevel == null) return;
+
+        var storageProvider = topLevel.StorageProvider;
+        var result = await storageProvider.OpenFilePickerAsync(new FilePickerOpenOptions
+        {
+            Title = "Seleccionar archivo ZIP",
+            AllowMultiple = false,
+            FileTypeFilter = new[]
             {
-                vm.BrowseFolderAsync = async () =>
-                {
-                    var files = await window.StorageProvider.OpenFilePickerAsync(
-                        new Avalonia.Platform.Storage.FilePickerOpenOptions
-                        {
-                            Title = "Seleccionar archivo",
-                            FileTypeFilter =
-                            [
-                                new Avalonia.Platform.Storage.FilePickerFileType("JSON / ZIP")
-                                {
-                                    // The first filter is the default and accepts all three
-                                    // supported extensions together.
-                                    Patterns = ["*.json", "*.zip", "*.7z"]
-                                },
-                                new Avalonia.Platform.Storage.FilePickerFileType("JSON") { Patterns = ["*.json"] },
-                                new Avalonia.Platform.Storage.FilePickerFileType("ZIP") { Patterns = ["*.zip"] },
-                                new Avalonia.Platform.Storage.FilePickerFileType("7z") { Patterns = ["*.7z"] },
-                                Avalonia.Platform.Storage.FilePickerFileTypes.All
-                            ],
-                            AllowMultiple = false
-                        });
-                    // Returns the local path of the one picked file, or null when the picker is
-                    // cancelled.
-                    return files.Count > 0 ? files[0].Path.LocalPath : null;
-                };
+                new FilePickerFileType("ZIP") { Patterns = new[] { "*.zip" } }
             }
-        };
+        });
+
+        if (result.Count > 0)
+        {
+            var path = result[0].TryGetLocalPath();
+            if (path != null)
+            {
+                ExecuteZip(path);
+            }
+        }
+    }
+
+    private async Task BrowseFolderAsync()
+    {
+        var topLevel = TopLevel.GetTopLevel(this);
+        if (topLevel == null) return;
+
+        var storageProvider = topLevel.StorageProvider;
+        var result = await storageProvider.OpenFolderPickerAsync(new FolderPickerOpenOptions
+        {
+            Title = "Seleccionar carpeta con JSONs",
+            AllowMultiple = false
+        });
+
+        if (result.Count > 0)
+        {
+            var path = result[0].TryGetLocalPath();
+            if (path != null)
+            {
+                ExecuteFolder(path);
+            }
+        }
+    }
+
+    private void ExecuteZip(string path)
+    {
+        // Nothing happens while the DataContext is not this step's view model.
+        if (DataContext is Step2JsonSourceViewModel vm)
+        {
+            // ReactiveCommand.Execute returns a cold observable, so the command only runs once
+            // Subscribe is called. Without it the selected path is never handed to the view model.
+            vm.SelectZipCommand.Execute(path).Subscribe();
+        }
+    }
+
+    private void ExecuteFolder(string path)
+    {
+        if (DataContext is Step2JsonSourceViewModel vm)
+        {
+            vm.SelectFolderCommand.Execute(path).Subscribe();
+        }
     }
 }

@@ -1,6 +1,6 @@
 using Avalonia.Controls;
-using Avalonia.Input;
 using Avalonia.Interactivity;
+using Avalonia.Platform.Storage;
 using ValmeDex.ProcesadorJson.App.ViewModels.Steps;
 
 namespace ValmeDex.ProcesadorJson.Desktop.Views.Steps;
@@ -10,23 +10,30 @@ public partial class Step4ResultadoView : UserControl
     public Step4ResultadoView()
     {
         InitializeComponent();
+        DownloadButton.Click += async (_, _) => await DownloadZipAsync();
     }
 
-    /// <summary>
-    /// Both handlers pass the row's view model itself, not an index. They differ only in the toggle
-    /// command used for downloaded versus failed sources.
-    /// </summary>
-    private void OnDownloadedSourceRowDoubleTapped(object? sender, TappedEventArgs e)
+    private async Task DownloadZipAsync()
     {
-        if (DataContext is not Step4ResultadoViewModel vm) return;
-        if (sender is Border border && border.DataContext is DownloadedSourceViewModel src)
-            vm.ExclusiveToggleSourceDetailCommand.Execute(src);
-    }
+        if (DataContext is not Step4ResultadoViewModel vm)
+            return;
 
-    private void OnFailedSourceRowDoubleTapped(object? sender, TappedEventArgs e)
-    {
-        if (DataContext is not Step4ResultadoViewModel vm) return;
-        if (sender is Border border && border.DataContext is DownloadedSourceViewModel src)
-            vm.ExclusiveToggleFailedDetailCommand.Execute(src);
+        var topLevel = TopLevel.GetTopLevel(this);
+        if (topLevel == null)
+            return;
+
+        var file = await topLevel.StorageProvider.SaveFilePickerAsync(new FilePickerSaveOptions
+        {
+            Title = "Guardar resultado",
+            SuggestedFileName = vm.SuggestedFileName,
+            FileTypeChoices = [new FilePickerFileType("ZIP") { Patterns = ["*.zip"] }]
+        });
+
+        // Null when the picker is cancelled or the chosen file has no local path; nothing is saved
+        // then.
+        var targetPath = file?.TryGetLocalPath();
+        // Execute returns a cold observable; without Subscribe the save never runs.
+        if (targetPath is not null)
+            vm.SaveZipCommand.Execute(targetPath).Subscribe();
     }
 }
