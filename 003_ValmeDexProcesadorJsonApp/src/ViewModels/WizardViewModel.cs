@@ -78,7 +78,7 @@ public class WizardViewModel : ViewModelBase
             }
         };
 
-        // The labels follow the mode chosen in step 1.
+        // The labels follow the mode chosen in step 1; WhenAnyValue also gives the first ones.
         Step1.WhenAnyValue(x => x.IsModoSoloVentas).Subscribe(_ => StepLabels = Steps().Select(s => s.StepLabel).ToList());
         GoTo(0);
     }
@@ -100,7 +100,6 @@ public class WizardViewModel : ViewModelBase
     private void GoTo(int index)
     {
         var steps = Steps();
-        StepLabels = steps.Select(s => s.StepLabel).ToList();
         CurrentStepIndex = index;
         CurrentStep = steps[index];
 
