@@ -118,7 +118,7 @@ public class DesktopViewTests
         await ((ReactiveUI.ReactiveCommand<System.Reactive.Unit, System.Reactive.Unit>)vm.Organizador.Step1.OrganizarCommand).Execute();
 
         var step2 = Texts(View<OrganizadorStep2View>(window));
-        Assert.Contains("NRC:77 - Cliente", step2);
+        Assert.Contains("NRC 77 - Cliente", step2);
         Assert.Contains("✓ DTEs organizados. Guarda el ZIP con las carpetas.", step2);
 
         Click(View<OrganizadorStep2View>(window), "Nueva organización");

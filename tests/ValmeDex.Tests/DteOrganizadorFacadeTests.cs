@@ -36,15 +36,15 @@ public class DteOrganizadorFacadeTests
         Assert.Equal(
             new[]
             {
-                "NIT:06141234 - Cliente B/2026-02/FCF/b.json",
-                "NRC:500 - Cliente A/2026-01/CCF/a.json",
-                "NRC:500 - Cliente A/2026-01/DTE-99/d.json",
-                "NRC:500 - Cliente A/2026-02/CCF/c.json",
+                "NIT 06141234 - Cliente B/2026-02/FCF/b.json",
+                "NRC 500 - Cliente A/2026-01/CCF/a.json",
+                "NRC 500 - Cliente A/2026-01/DTE-99/d.json",
+                "NRC 500 - Cliente A/2026-02/CCF/c.json",
                 "Sin clasificar/invalid.json",
             },
             TestZip.Read(result.ZipContent!).Keys.Order());
         Assert.Equal((5, 4, 1), (result.Resumen.TotalArchivos, result.Resumen.Organizados, result.Resumen.SinClasificar));
-        Assert.Equal(new[] { "NIT:06141234 - Cliente B", "NRC:500 - Cliente A" }, result.Resumen.EntidadesEncontradas);
+        Assert.Equal(new[] { "NIT 06141234 - Cliente B", "NRC 500 - Cliente A" }, result.Resumen.EntidadesEncontradas);
         Assert.Empty(result.Errores);
         Assert.Equal(new[] { 1, 2, 3, 4, 5 }, progress);
     }
@@ -55,9 +55,9 @@ public class DteOrganizadorFacadeTests
         var result = Organizar(Zip, ModoOrganizacion.PorEmisor);
 
         var paths = TestZip.Read(result.ZipContent!).Keys;
-        Assert.Contains("NRC:111 - Proveedor Uno/2026-01/CCF/a.json", paths);
-        Assert.Contains("NIT:0999 - Emisor Dos/2026-02/FCF/b.json", paths);
-        Assert.Equal(new[] { "NIT:0999 - Emisor Dos", "NRC:111 - Proveedor Uno" }, result.Resumen.EntidadesEncontradas);
+        Assert.Contains("NRC 111 - Proveedor Uno/2026-01/CCF/a.json", paths);
+        Assert.Contains("NIT 0999 - Emisor Dos/2026-02/FCF/b.json", paths);
+        Assert.Equal(new[] { "NIT 0999 - Emisor Dos", "NRC 111 - Proveedor Uno" }, result.Resumen.EntidadesEncontradas);
     }
 
     [Fact]

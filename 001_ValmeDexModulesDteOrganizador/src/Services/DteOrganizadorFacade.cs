@@ -159,24 +159,25 @@ public class DteOrganizadorFacade : IDteOrganizadorFacade
     }
 
     /// <summary>
-    /// The identifier is chosen in the order NRC, then NIT, then DUI, each trimmed. A party with
-    /// none of them falls into one shared folder.
+    /// The identifier is chosen in the order NRC, then NIT, then DUI, each trimmed. The folder name
+    /// holds no colon and the identifier is cleaned like a party's name. A party with none of them
+    /// falls into one shared folder.
     /// </summary>
     private static (string Key, string Folder) ResolveIdentifier(PartyInfo party)
     {
         if (!string.IsNullOrWhiteSpace(party.Nrc))
         {
-            return ($"NRC:{party.Nrc.Trim()}", $"NRC:{party.Nrc.Trim()}");
+            return ($"NRC:{party.Nrc.Trim()}", $"NRC {SanitizeFolderName(party.Nrc)}");
         }
 
         if (!string.IsNullOrWhiteSpace(party.Nit))
         {
-            return ($"NIT:{party.Nit.Trim()}", $"NIT:{party.Nit.Trim()}");
+            return ($"NIT:{party.Nit.Trim()}", $"NIT {SanitizeFolderName(party.Nit)}");
         }
 
         if (!string.IsNullOrWhiteSpace(party.Dui))
         {
-            return ($"DUI:{party.Dui.Trim()}", $"DUI:{party.Dui.Trim()}");
+            return ($"DUI:{party.Dui.Trim()}", $"DUI {SanitizeFolderName(party.Dui)}");
         }
 
         return ("Sin Identificación", "Sin Identificación");
