@@ -1,3 +1,4 @@
+using System.Globalization;
 using ValmeDex.Modules.JsonProcessor.Catalogs;
 using ValmeDex.Modules.JsonProcessor.Services;
 
@@ -25,5 +26,10 @@ public class FcfAnexoAggregatorTests
             "05/03/2026;4;01;N/A;N/A;N/A;N/A;U2;U1;;2.50;0.00;2.00;13.00;0.00;0.00;0.00;0.00;0.00;17.50;2;5;2",
             "05/03/2026;4;11;N/A;N/A;N/A;N/A;U3;U3;;0.00;0.00;0.00;0.00;100.00;0.00;0.00;0.00;0.00;100.00;2;5;2",
         ], lineas);
+
+        var culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try { Assert.Equal(lineas, FcfAnexoAggregator.Agregar(detalle, new InMemoryClienteCatalog([], 2, 5))); }
+        finally { CultureInfo.CurrentCulture = culture; }
     }
 }

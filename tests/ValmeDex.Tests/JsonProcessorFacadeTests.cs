@@ -1,3 +1,4 @@
+using System.Globalization;
 using Microsoft.Extensions.Logging.Abstractions;
 using ValmeDex.Modules.JsonProcessor.Catalogs;
 using ValmeDex.Modules.JsonProcessor.Contracts;
@@ -48,6 +49,12 @@ public class JsonProcessorFacadeTests
         Assert.Equal(["ANEXO DE COMPRAS.csv", "CASILLA 163.csv"], ccf.CsvContribuciones);
         Assert.Empty(ccf.Advertencias);
         Assert.Contains("no encontrado en el catálogo", Assert.Single(result.Documentos[1].Advertencias));
+
+        // The dates stay dd/MM/yyyy where the culture writes another date separator.
+        var culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try { Assert.Equal(TestDte.CsvCompras, TestDte.Csvs(Procesar(TestZip.Build(TestDte.Compras()), Compra()).ZipContent!)); }
+        finally { CultureInfo.CurrentCulture = culture; }
     }
 
     [Fact]

@@ -128,7 +128,7 @@ public static class FcfAnexoAggregator
     {
         if (DateTime.TryParseExact(fecEmi, "yyyy-MM-dd",
                 CultureInfo.InvariantCulture, DateTimeStyles.None, out var dt))
-            return dt.ToString("dd/MM/yyyy");
+            return dt.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture);
         // Falls back to the raw text when the date is not exactly yyyy-MM-dd.
         return fecEmi;
     }

@@ -256,7 +256,7 @@ public class Dte03Processor : IDteProcessor
             DateTimeStyles.None, out var fecha))
         {
             // Example: "2026-02-27" gives "27/02/2026".
-            return fecha.ToString("dd/MM/yyyy");
+            return fecha.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture);
         }
         // Input that does not match yyyy-MM-dd is passed through unchanged instead of failing the
         // row.

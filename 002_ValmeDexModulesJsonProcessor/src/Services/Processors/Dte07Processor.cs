@@ -79,7 +79,7 @@ public class Dte07Processor : IDteProcessor
         if (DateTime.TryParseExact(fecEmi, "yyyy-MM-dd", CultureInfo.InvariantCulture,
             DateTimeStyles.None, out var fecha))
         {
-            return fecha.ToString("dd/MM/yyyy");
+            return fecha.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture);
         }
         return fecEmi;
     }

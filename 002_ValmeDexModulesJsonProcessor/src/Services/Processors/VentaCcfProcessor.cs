@@ -202,7 +202,7 @@ public class VentaCcfProcessor : IDteProcessor
         if (DateTime.TryParseExact(fecEmi, "yyyy-MM-dd",
             System.Globalization.CultureInfo.InvariantCulture,
             System.Globalization.DateTimeStyles.None, out var dt))
-            return dt.ToString("dd/MM/yyyy");
+            return dt.ToString("dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture);
         return fecEmi;
     }
 }
