@@ -65,6 +65,12 @@ public class AppViewModelTests
         var proveedores = Assert.IsType<StepProveedoresViewModel>(wizard.CurrentStep);
         await proveedores.ImportCommand.Execute(ExcelImporterTests.ProveedoresWorkbook(ProveedorRows));
         Assert.Equal(2, proveedores.Proveedores.Count);
+        // In the grid the excluded subject loses its DUI, is ticked again, and gets the DUI back.
+        var juan = proveedores.Proveedores[1];
+        juan.Dui = null;
+        juan.EsSujetoExcluido = true;
+        Assert.True(juan.HasValidationError);
+        juan.Dui = "01234567-8";
         await proveedores.NextCommand.Execute();
 
         var step2 = Assert.IsType<Step2JsonSourceViewModel>(wizard.CurrentStep);

@@ -66,7 +66,7 @@ public class ProveedorRow : INotifyPropertyChanged
 	public string? Dui
 	{
 		get => _dui;
-		set { _dui = value; OnPropertyChanged(); }
+		set { _dui = value; OnPropertyChanged(); Validate(); }
 	}
 
 	public bool EsCombustibleExento
@@ -101,7 +101,7 @@ public class ProveedorRow : INotifyPropertyChanged
 	public int SourceRow { get; init; }
 
 	/// <summary>
-	/// Only the Nit, Nrc, Nombre and EsSujetoExcluido setters rerun this method. Rows with an error
+	/// Only the Nit, Nrc, Nombre, Dui and EsSujetoExcluido setters rerun this method. Rows with an error
 	/// are left out of the supplier catalog. The name is checked first, then the ID rule for the
 	/// subject type. For example, an excluded subject with only a DUI passes, but a regular
 	/// supplier with only a DUI fails with "Se requiere NIT o NRC".
@@ -155,9 +155,8 @@ public class ProveedorRow : INotifyPropertyChanged
 	};
 
 	/// <summary>
-	/// Initializer order matters. EsSujetoExcluido is assigned after Dui, so its final Validate
-	/// sees the DUI. If the order were reversed, an excluded subject with only a DUI would stay
-	/// flagged.
+	/// The last setter that validates runs after all the IDs and the subject type are set, so the
+	/// row's flag reflects the whole entry.
 	/// </summary>
 	public static ProveedorRow FromEntry(ProveedorEntry entry, int sourceRow = 0) => new()
 	{

@@ -103,6 +103,7 @@ public class StepClientesViewModel : ViewModelBase
         ClientesErrors.Clear();
         _state.Cliente = null;
         _state.Clientes.Clear();
+        this.RaisePropertyChanged(nameof(HasClientes));
 
         try
         {

@@ -176,8 +176,11 @@ public class StepProveedoresViewModel : ViewModelBase
         {
             HasErrors = true;
             StatusMessage = $"Error al importar: {ex.Message}";
-            // After an exception the list is already empty, so this disables Next.
+            // After an exception the list is already empty, so this disables Next and the view
+            // returns to the import tab.
             UpdateCanProceed();
+            this.RaisePropertyChanged(nameof(HasProveedores));
+            SelectedTabIndex = 0;
         }
         finally
         {
@@ -189,6 +192,7 @@ public class StepProveedoresViewModel : ViewModelBase
     {
         _state.Proveedores.Clear();
         _state.ProveedoresFileName = string.Empty;
+        _state.ImportErrors.Clear();
         ImportErrors.Clear();
         StatusMessage = string.Empty;
         HasErrors = false;
