@@ -140,19 +140,19 @@ public class DteOrganizadorFacade : IDteOrganizadorFacade
             ? new PartyInfo(dte.EmisorNrc, dte.EmisorNit, null, dte.EmisorNombre)
             : new PartyInfo(dte.ReceptorNrc, dte.ReceptorNit, dte.ReceptorNumDocumento, dte.ReceptorNombre);
 
-        (string Key, string Folder) = ResolveIdentifier(party);
+        (string key, string idFolder) = ResolveIdentifier(party);
 
-        if (!idToFolder.TryGetValue(Key, out string? folder))
+        if (!idToFolder.TryGetValue(key, out string? folder))
         {
             string displayName = string.IsNullOrWhiteSpace(party.Nombre)
                 ? "Sin nombre"
                 : SanitizeFolderName(party.Nombre);
 
-            folder = $"{Folder} - {displayName}";
+            folder = $"{idFolder} - {displayName}";
 
             // The first name seen for an identifier names the folder. Later documents with the
             // same identifier but a different name go into that same folder.
-            idToFolder[Key] = folder;
+            idToFolder[key] = folder;
         }
 
         return folder;
@@ -209,20 +209,20 @@ public class DteOrganizadorFacade : IDteOrganizadorFacade
                 return null;
             }
 
-            (string EmisorNrc, string EmisorNit, string EmisorNombre) = ReadEmisor(root);
+            (string emisorNrc, string emisorNit, string emisorNombre) = ReadEmisor(root);
 
-            (string ReceptorNrc, string ReceptorNit, string ReceptorNumDocumento, string ReceptorNombre) = ReadReceptor(root);
+            (string receptorNrc, string receptorNit, string receptorNumDocumento, string receptorNombre) = ReadReceptor(root);
 
             return new DteMinimo(
                 tipoDte,
                 fecEmi,
-                EmisorNrc,
-                EmisorNit,
-                EmisorNombre,
-                ReceptorNrc,
-                ReceptorNit,
-                ReceptorNumDocumento,
-                ReceptorNombre);
+                emisorNrc,
+                emisorNit,
+                emisorNombre,
+                receptorNrc,
+                receptorNit,
+                receptorNumDocumento,
+                receptorNombre);
         }
         catch
         {

@@ -61,7 +61,7 @@ public class Dte03Processor : IDteProcessor
         var re = doc.Resumen;
 
         var fecha = ParseFecha(id.FecEmi);
-        var cuaveBancaria = "4"; // Casilla 161 — código fijo "4"
+        var claseDocumento = "4"; // Casilla 161 — código fijo "4"
         var tipoDte = id.TipoDte;
         // Example: "ab12-cd34" becomes "AB12CD34".
         var numeroControl = id.CodigoGeneracion.Replace("-", "").ToUpper();
@@ -73,7 +73,7 @@ public class Dte03Processor : IDteProcessor
         var iva = FormatDecimal(re.Tributos.FirstOrDefault(t => t.Codigo == "20")?.Valor ?? 0); // IVA 13% — casilla 62
         var total = FormatDecimal(re.MontoTotalOperacion); // Total compras — casilla 63
         var dui = proveedor?.Dui?.Replace("-", "") ?? string.Empty; // Casilla 164
-        string tipoOp, clasificacion, sector, tipoPersona;
+        string tipoOp, clasificacion, sector, tipoCostoGasto;
         // Without a catalog match the four income-tax columns stay empty and the row is still
         // emitted, with a warning attached.
         if (proveedor != null)
@@ -81,7 +81,7 @@ public class Dte03Processor : IDteProcessor
             tipoOp = proveedor.TipoOperacion.ToString();   // Casilla 24
             clasificacion = proveedor.Clasificacion.ToString(); // Casilla 25
             sector = proveedor.Sector.ToString();             // Casilla 26
-            tipoPersona = proveedor.TipoCostoGasto.ToString(); // Casilla 27
+            tipoCostoGasto = proveedor.TipoCostoGasto.ToString(); // Casilla 27
         }
         else
         {
@@ -90,7 +90,7 @@ public class Dte03Processor : IDteProcessor
             tipoOp = string.Empty;
             clasificacion = string.Empty;
             sector = string.Empty;
-            tipoPersona = string.Empty;
+            tipoCostoGasto = string.Empty;
         }
         var tipoDocProv = "3";
 
@@ -100,7 +100,7 @@ public class Dte03Processor : IDteProcessor
             new[]
             {
                 fecha,              // 161: Fecha de documento dd/mm/aaaa
-                cuaveBancaria,      // 161: Clase de documento
+                claseDocumento,     // 161: Clase de documento
                 tipoDte,            // 162: Tipo de documento
                 numeroControl,      // 159: Número de control (UUID sin guiones)
                 nitNrc,             // 160: NRC o NIT del proveedor
@@ -118,7 +118,7 @@ public class Dte03Processor : IDteProcessor
                 tipoOp,             // 24: Tipo de operación
                 clasificacion,      // 25: Clasificación
                 sector,             // 26: Sector
-                tipoPersona,        // 27: Tipo costo/gasto local
+                tipoCostoGasto,     // 27: Tipo costo/gasto local
                 tipoDocProv         // Código tipo documento proveedor
             });
     }
