@@ -18,10 +18,6 @@ public class ExcelClienteImporter
 {
     // ── Columnas del archivo Excel (base 1) ───────────────────────────────────
     private const int ColNombre        = 1; // A
-    /// <summary>
-    /// Column constants are not used below; Import reads cells 1–5 by literal index, so both must
-    /// be changed together.
-    /// </summary>
     private const int ColNrc           = 2; // B
     private const int ColNit           = 3; // C
     private const int ColTipoOperacion = 4; // D
@@ -51,9 +47,9 @@ public class ExcelClienteImporter
             return new ClienteExcelResult { Errors = errors };
         }
 
-        var nombre = dataRow.Cell(1).GetString().Trim();
-        var nrc    = dataRow.Cell(2).GetString().Trim();
-        var nit    = dataRow.Cell(3).GetString().Trim();
+        var nombre = dataRow.Cell(ColNombre).GetString().Trim();
+        var nrc    = dataRow.Cell(ColNrc).GetString().Trim();
+        var nit    = dataRow.Cell(ColNit).GetString().Trim();
 
         if (string.IsNullOrEmpty(nombre)) errors.Add("Fila 2: El nombre de empresa es requerido.");
         if (string.IsNullOrEmpty(nit))    errors.Add("Fila 2: El NIT de empresa es requerido.");
@@ -67,8 +63,8 @@ public class ExcelClienteImporter
             EmpresaNit      = nit,
             EmpresaNombre   = nombre,
             EmpresaNrc      = string.IsNullOrEmpty(nrc) ? null : nrc,
-            TipoOperacionFcf = ExcelParseHelper.LeadingInt(dataRow.Cell(4), 2, "TipoOperacion", errors),
-            TipoIngresoFcf   = ExcelParseHelper.LeadingInt(dataRow.Cell(5), 2, "TipoIngreso", errors),
+            TipoOperacionFcf = ExcelParseHelper.LeadingInt(dataRow.Cell(ColTipoOperacion), 2, "TipoOperacion", errors),
+            TipoIngresoFcf   = ExcelParseHelper.LeadingInt(dataRow.Cell(ColTipoIngreso), 2, "TipoIngreso", errors),
             Errors           = errors
         };
     }

@@ -47,7 +47,7 @@ public class VentaFcfDte11Processor : VentaFcfProcessor
             {
                 fechaEmi,   // 01 Fecha emisión
                 "4",        // 02 Clase documento
-                "11",       // 03 Tipo documento
+                TipoDte,    // 03 Tipo documento
                 numControl, // 04 N Control
                 sello,      // 05 Sello Recibido
                 "N/A",      // 06 N de resolución
