@@ -11,7 +11,7 @@ public sealed class ClienteExcelResult
     /// <summary>NRC de cuenta contable del cliente (fila 2, col B). Opcional.</summary>
     public string? EmpresaNrc { get; init; }
 
-    // ── Catálogo para CA-03 ──────────────────────────────────────────────────
+    // ── Catálogo de ventas FCF ───────────────────────────────────────────────
 
     /// <summary>TipoOperacion para FCF (fila 2, col D). Solo aplica modo Venta FCF.</summary>
     public int TipoOperacionFcf { get; init; }

@@ -39,7 +39,7 @@ public class VentaFcfDte11Processor : VentaFcfProcessor
         // "03"; tipo de ingreso is always "07" for this type.
         var tipoOp       = _clienteCatalog.TipoOperacion.ToString("D2");
 
-        // 23 columnas post-opEstadoAnexo2 — orden = §17.3 WorkSpec Parte 39
+        // 23 columnas, en este orden
         yield return new CsvContribucion
         {
             NombreCsv = FcfCsvName,

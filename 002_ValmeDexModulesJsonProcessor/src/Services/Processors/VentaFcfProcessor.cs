@@ -57,7 +57,7 @@ public class VentaFcfProcessor : IDteProcessor
         var tipoOp  = _clienteCatalog.TipoOperacion.ToString("D2");
         var tipoIng = _clienteCatalog.TipoIngreso.ToString("D2");
 
-        // 23 columnas post-opEstadoAnexo2.txt — orden = §17.1 WorkSpec Parte 37
+        // 23 columnas, en este orden
         yield return new CsvContribucion
         {
             NombreCsv = FcfCsvName,
