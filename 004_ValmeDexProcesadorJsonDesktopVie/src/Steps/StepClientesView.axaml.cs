@@ -63,7 +63,7 @@ public partial class StepClientesView : UserControl
         }
     }
 
-    private async System.Threading.Tasks.Task BrowseForClientesFileAsync()
+    private async Task BrowseForClientesFileAsync()
     {
         var top = TopLevel.GetTopLevel(this);
         // A control that is not attached to a window has no TopLevel or storage provider.
@@ -99,7 +99,7 @@ public partial class StepClientesView : UserControl
 
     private void ExecuteImportClientes(string path)
     {
-        if (DataContext is ValmeDex.ProcesadorJson.App.ViewModels.Steps.StepClientesViewModel vm)
+        if (DataContext is StepClientesViewModel vm)
         {
             // ReactiveCommand.Execute does nothing until subscribed, so without Subscribe() the
             // import never runs.
