@@ -89,7 +89,7 @@ public class VentaCcfProcessor : IDteProcessor
         string montoTotalOp = FormatDecimal(re.MontoTotalOperacion);
 
         // NIT receptor es el cliente
-        ClienteEntry cliente = null;
+        ClienteEntry? cliente = null;
         // Lookup tries the NIT first and falls back to the NRC only when the NIT is empty or not
         // found.
         if (!string.IsNullOrEmpty(rec?.Nit))
